@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace velrera
+{
+	public class TeamDefine
+	{
+		public static readonly string	ID = "velrera";
+
+	}
+}

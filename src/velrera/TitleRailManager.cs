@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace velrera
+{
+	public class TitleRailManager : RailManager
+	{
+		void Start () {
+		}
+
+		void Update () {
+		}
+	}
+}
