@@ -35,11 +35,14 @@ namespace velrera
         private string mNextScene;	// フェードで移動する先のシーン名
         private AsyncOperation async;	// 次に移行するシーン
 
+        public static Fade instance;	// シーンをまたいで残るフェード
+
         /// <summary>
         /// 初期化
         /// </summary>
         void Start()
         {
+            instance = this;
             // シーンが切り替わっても削除しない
             DontDestroyOnLoad(this.gameObject);
             mFadeTimer = new GameTimer(fadeTime);	// フェードタイマーの初期化
@@ -133,6 +136,16 @@ namespace velrera
                 StartCoroutine(LoadAsync(sceneName));
 	            state = STATE.FADE_IN;
             }
+        }
+
+        public STATE getState()	// フェードの状態
+        {
+            return state;
+        }
+
+        public float getRate()	// フェードタイマーの経過割合
+        {
+            return mFadeTimer.timeRate;
         }
 
 	    /// <summary>

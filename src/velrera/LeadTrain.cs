@@ -28,7 +28,7 @@ public class LeadTrain : Train{
 
 	private void Update(){
 		if(StateManager.Instance.getState() != StateManager.STATE.PLAY_GAME){
-			if(StateManager.Instance.getState() == StateManager.STATE.MOVE_STAGE && StateManager.Instance.getMoveStageState() == StateManager.MOVE_STAGE.OUT){
+			if(StateManager.Instance.getState() == StateManager.STATE.MOVE_STAGE && StateManager.Instance.getMoveStageState() == StateManager.MOVE_STAGE_STATE.FADE_OUT){
 
 			}else{
 				return;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sound;
+using static velrera.Sound;
 
 namespace velrera{
 public class MagicHand : MonoBehaviour {

@@ -19,7 +19,7 @@ public 		class RightPointRail : PointRail
 
 		AdjustPosition();
 
-		mConnection = RailManager.MapChipConnection.Upward | RailManager.MapChipConnection.Down | RailManager.MapChipConnection.Right;
+		mConnection = RailManager.MapChipConnection.Upward | RailManager.MapChipConnection.Downward | RailManager.MapChipConnection.Right;
 		mReverse = RailManager.MapChipConnection.Upward | RailManager.MapChipConnection.Right;
 
 		if( DefaultPointState )

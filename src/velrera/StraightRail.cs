@@ -13,7 +13,7 @@ public 		class StraightRail : Rail
 	{
 		if( mInisialized ) return;
 
-		mConnection = RailManager.MapChipConnection.Upward | RailManager.MapChipConnection.Down;
+		mConnection = RailManager.MapChipConnection.Upward | RailManager.MapChipConnection.Downward;
 		mReverse = RailManager.MapChipConnection.Upward;
 
 		base.init();

@@ -66,7 +66,7 @@ namespace velrera
         /// </summary>
         void Start()
         {
-            if(submit.Fade.instance == null){
+            if(Fade.instance == null){
                 Sound.SE.PlayByOrder("voice_other_robot_raily_w_a_01", transform.position, -1);
                 isPlayedTitleCall = true;
             }
@@ -82,7 +82,7 @@ namespace velrera
         /// </summary>
         void Update()
         {
-            if(!isPlayedTitleCall && submit.Fade.instance != null && submit.Fade.instance.getState() == submit.Fade.STATE.FADE_OUT && submit.Fade.instance.getRate() > fadeTimeRate4titleCall){
+            if(!isPlayedTitleCall && Fade.instance != null && Fade.instance.getState() == Fade.STATE.FADE_OUT && Fade.instance.getRate() > fadeTimeRate4titleCall){
                 Sound.SE.PlayByOrder("voice_other_robot_raily_w_a_01", transform.position, -1);
                 isPlayedTitleCall = true;
             }

@@ -53,7 +53,7 @@ namespace velrera {
       if (StateManager.Instance.getState() != StateManager.STATE.PLAY_GAME &&
           StateManager.Instance.getState() != StateManager.STATE.MOVE_STAGE ||
           StateManager.Instance.getState() == StateManager.STATE.MOVE_STAGE &&
-          StateManager.Instance.getMoveStageState() != StateManager.EMOVE_STATE.START)
+          StateManager.Instance.getMoveStageState() != StateManager.MOVE_STAGE_STATE.CATCHER_DOWN)
         return;
 
 

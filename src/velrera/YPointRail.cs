@@ -18,7 +18,7 @@ public 		class YPointRail : PointRail
 
 		AdjustPosition();
 
-		mConnection = RailManager.MapChipConnection.Left | RailManager.MapChipConnection.Right | RailManager.MapChipConnection.Down;
+		mConnection = RailManager.MapChipConnection.Left | RailManager.MapChipConnection.Right | RailManager.MapChipConnection.Downward;
 		mReverse = RailManager.MapChipConnection.Left | RailManager.MapChipConnection.Right;
 
 		if( DefaultPointState )
