@@ -187,12 +187,11 @@ public class SEController : SoundObject
 				}
 				else
 				{
-					// With an interval set, this branch replays only while the player is already
-					// playing and its PlayTime has reached IntervalSec; otherwise nothing starts
-					// and null is returned.
+					// With an interval set, a sounding player replays only once its PlayTime has
+					// reached IntervalSec; otherwise nothing starts and null is returned.
 					if (sePlayer.IntervalSec > 0)
 					{
-						if (sePlayer.IsPlaying() && sePlayer.PlayTime >= sePlayer.IntervalSec)
+						if (!sePlayer.IsPlaying() || sePlayer.PlayTime >= sePlayer.IntervalSec)
 						{
 							sePlayer.PlayByOrder(position, id);
 							return new Handle(sePlayer.id);

@@ -41,10 +41,8 @@ public class SceneChangeButton : MonoBehaviour
 		if ( submit.PopupWindow.Instance != null )
 		{
 			// フラグ発動中ならそのまま(Falseの時次の所入れられない)
-			if ( submit.PopupWindow.Instance.IsPopupWindow() == true )
+			if ( submit.PopupWindow.Instance.IsPopupWindow() == false )
 			{
-				// Returning here only leaves the popup running; OnTap still changes the scene
-				// afterward.
 				return ;
 			}
 			submit.PopupWindow.Instance.StopPopupWindow();
