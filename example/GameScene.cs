@@ -85,6 +85,17 @@ public static class GameScene
 		// Blank texts: `show` lists them while they are up.
 		popup.popupWindow = Make("Popup", go.transform, Vector3.zero, UI).AddComponent<TextMesh>().gameObject;
 		popup.popupWindowHighScore = Make("PopupHighScore", go.transform, Vector3.zero, UI).AddComponent<TextMesh>().gameObject;
+		// The result's way on: retry or back to the title, tapped while the popup is up.
+		ButtonSystemController popupButtons = popup.popupWindow.AddComponent<ButtonSystemController>();
+		popupButtons.layerMask = 1 << UI;
+		popupButtons.cameraObj = gui;
+		go = Make("RetryButton", popup.popupWindow.transform, new Vector3(2.4f, -6f, 0f), UI);
+		Button(go);
+		go.AddComponent<SceneChangeButton>().reloadScene = true;
+		go.AddComponent<ResetLevelButton>();
+		go = Make("TitleButton", popup.popupWindow.transform, new Vector3(4.8f, -6f, 0f), UI);
+		Button(go);
+		go.AddComponent<SceneChangeButton>().nextScene = "Title";
 		popup.popupWindow.SetActive(false);
 		popup.popupWindowHighScore.SetActive(false);
 		go = Make("FrameSkipManager", null, Vector3.zero, 0);

@@ -279,6 +279,19 @@ namespace Tests
 			Assert.True(Hero.enabled);
 		}
 
+		// Retry on the result's popup stops the popup first, then fades and reloads Game.
+		[Fact]
+		public void T6_RetryFromTheResultStopsThePopupAndReloads()
+		{
+			Play();
+			Sys.leftLife = 0;
+			Until(() => Obj("Popup") != null, 900);
+			Tap("RetryButton");
+			Assert.False(submit.PopupWindow.Instance.IsPopupWindow());
+			Until(() => State.getState() == STATE.START, 600);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<ResultManager>());
+		}
+
 		[Theory]
 		[InlineData(STATE.PLAY_GAME, true)]
 		[InlineData(STATE.START, false)]
