@@ -16,9 +16,7 @@ namespace Tests
 	{
 		public GameTestsPrefabs() { RailManager.resetStartStage(); }
 
-		static SystemManager Sys { get { return SystemManager.Instance; } }
 		static Train Hero { get { return GameObject.Find("Player").GetComponent<Train>(); } }
-		static GameObject Obj(string name) { return GameObject.Find(name); }
 
 		// Loads Game on a stage and level and runs it until the player is put down and play begins.
 		static void Play(int stage = 0)
@@ -28,24 +26,6 @@ namespace Tests
 			Until(() => StateManager.Instance.getState() == STATE.PLAY_GAME, 600);
 		}
 
-		// Takes the waves' enemies off the board; one enemy left on the books keeps the stage going.
-		static void Clear()
-		{
-			foreach (BaseEnemy e in Object.FindObjectsOfType<BaseEnemy>()) Object.Destroy(e.gameObject);
-			foreach (EnemySpawnerWave w in Object.FindObjectsOfType<EnemySpawnerWave>()) Object.Destroy(w.gameObject);
-			Host.Frame();
-			Sys.leftSpawnEnemy = 0;
-			Sys.leftEnemy = 1;
-		}
-
-		static void Until(Func<bool> done, int frames)
-		{
-			for (int i = 0; i < frames && !done(); i++) Host.Frame();
-			Assert.True(done());
-		}
-
-		static void Seconds(float s) { Host.Frames(Mathf.RoundToInt(s * 60f)); }
-
 		static string Cell(Train t)
 		{
 			Dir d; int x, y; byte p; float timer;
@@ -54,20 +34,6 @@ namespace Tests
 		}
 
 		static void Tap(GameObject go) { Host.Tap(Camera.main.WorldToScreenPoint(go.transform.position)); }
-
-		static bool Sounding(string clip)
-		{
-			return Object.FindObjectsOfType<AudioSource>().Any(a => a.Sounding().Any(c => c != null && c.name == clip));
-		}
-
-		static object Field(object o, string name)
-		{
-			for (Type t = o.GetType(); ; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(o);
-			}
-		}
 
 		static string[] Children(GameObject go) { return go.transform.Cast<Transform>().Select(t => t.name).ToArray(); }
 
@@ -150,7 +116,7 @@ namespace Tests
 			{
 				enemy.setPositionOnRail(Dir.Upward, 8, 5, 255, 3f);
 				Seconds(0.5f);
-				return 3f - (float)Field(enemy, "mTimerOnCurrentRail");
+				return 3f - (float)Get<object>(enemy, "mTimerOnCurrentRail");
 			};
 			Assert.Equal(0.5f, run(), 2);
 			enemy.setGearSpeed(2f);
@@ -159,7 +125,7 @@ namespace Tests
 			enemy.setSpeedChange(1f, 0.5f, true);
 			Assert.Equal(1f, run(), 2);
 			Seconds(1f);
-			Assert.Equal(1f, (float)Field(enemy, "SpeedRate"), 3);
+			Assert.Equal(1f, (float)Get<object>(enemy, "SpeedRate"), 3);
 			enemy.setSpeedChange(2f, float.PositiveInfinity, true);
 			Seconds(1f);
 			Assert.Equal(1.5f, run(), 2);
@@ -366,9 +332,9 @@ namespace Tests
 			else Spawn<Train>("WeakEnemy", Dir.Right, 7, 4, 1.5f);
 			Train train = Obj(taker).GetComponent<Train>();
 			Seconds(2f);
-			Assert.Equal(speed, (float)Field(train, "TargetSpeedRate"), 3);
+			Assert.Equal(speed, (float)Get<object>(train, "TargetSpeedRate"), 3);
 			Seconds(3.5f);
-			Assert.Equal(speed - 1f, (float)Field(train, "TargetSpeedRate"), 3);
+			Assert.Equal(speed - 1f, (float)Get<object>(train, "TargetSpeedRate"), 3);
 		}
 
 		[Fact]

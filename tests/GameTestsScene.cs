@@ -12,9 +12,7 @@ namespace Tests
 	public class GameTestsScene : HostTest
 	{
 		static StateManager State { get { return StateManager.Instance; } }
-		static SystemManager Sys { get { return SystemManager.Instance; } }
 		static Player Hero { get { return GameObject.Find("Player").GetComponent<Player>(); } }
-		static GameObject Obj(string name) { return GameObject.Find(name); }
 
 		static void Load()
 		{
@@ -28,20 +26,8 @@ namespace Tests
 		{
 			Load();
 			Until(() => State.getState() == STATE.PLAY_GAME, 600);
-			foreach (BaseEnemy e in UnityEngine.Object.FindObjectsOfType<BaseEnemy>()) UnityEngine.Object.Destroy(e.gameObject);
-			foreach (EnemySpawnerWave w in UnityEngine.Object.FindObjectsOfType<EnemySpawnerWave>()) UnityEngine.Object.Destroy(w.gameObject);
-			Host.Frame();
-			Sys.leftSpawnEnemy = 0;
-			Sys.leftEnemy = 1;
+			Clear();
 		}
-
-		static void Until(Func<bool> done, int frames)
-		{
-			for (int i = 0; i < frames && !done(); i++) Host.Frame();
-			Assert.True(done());
-		}
-
-		static void Seconds(float s) { Host.Frames(Mathf.RoundToInt(s * 60f)); }
 
 		// Touches the object where the camera that draws it shows it (UI on GUICamera).
 		static void Tap(string name)
@@ -51,22 +37,8 @@ namespace Tests
 			Host.Tap(cam.WorldToScreenPoint(go.transform.position));
 		}
 
-		static bool Sounding(string clip)
-		{
-			return UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.Sounding().Any(c => c != null && c.name == clip));
-		}
+		static string PlayerState() { return Get<object>(Hero, "mState").ToString(); }
 
-		static string PlayerState() { return Field(Hero, "mState").ToString(); }
-
-		static object Field(object o, string name)
-		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(o);
-			}
-			throw new MissingFieldException(name);
-		}
 
 		[Fact]
 		public void G1_StartShowsReadyThenLowersThePlayerOntoTheFirstStage()
@@ -105,9 +77,9 @@ namespace Tests
 		public void G4_LeverGearSetsTheTrainSpeedAndPlaysItsSE(string gear, float rate, string se)
 		{
 			Play();
-			Assert.Equal(1f, (float)Field(Hero.GetComponent<Train>(), "mGearSpeed"));
+			Assert.Equal(1f, (float)Get<object>(Hero.GetComponent<Train>(), "mGearSpeed"));
 			Tap(gear);
-			Assert.Equal(rate, (float)Field(Hero.GetComponent<Train>(), "mGearSpeed"), 3);
+			Assert.Equal(rate, (float)Get<object>(Hero.GetComponent<Train>(), "mGearSpeed"), 3);
 			Assert.Equal(Obj(gear).transform.position.x, Obj("Lever").transform.position.x, 3);
 			Assert.True(Sounding(se));
 		}

@@ -240,19 +240,5 @@ namespace Tests
 			Host.Frame();
 			return count;
 		}
-
-		static FieldInfo Field(object target, string name)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f;
-			}
-			throw new MissingFieldException(name);
-		}
-
-		static T Get<T>(object target, string name) { return (T)Field(target, name).GetValue(target); }
-
-		static void Set(object target, string name, object value) { Field(target, name).SetValue(target, value); }
 	}
 }
