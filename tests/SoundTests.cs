@@ -174,7 +174,7 @@ namespace Tests
 			{
 				Sound.SE.PlayByOrder("parallel", Vector3.zero);
 				Host.Frame();
-				Assert.Single(copies.Where(c => c.IsPlaying()));
+				Assert.Single(copies, c => c.IsPlaying());
 			}
 		}
 
