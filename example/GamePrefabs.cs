@@ -12,6 +12,8 @@ public static class GamePrefabs
 	public static GameObject[] Stages;
 	public static GameObject Ready;
 	public static GameObject Result;
+	public static GameObject Digit;
+	public static Sprite[] Font = new Sprite[11];
 	public static int LoopStartStage = 1;
 
 	private const string P = "velrera/Prefabs/";
@@ -88,8 +90,18 @@ public static class GamePrefabs
 				}
 			});
 
-		foreach (string name in new[] { "AttackHitEffect", "ClackerEffect", "PlayerDeadEffect", "EnemyAttackHitEffect2", "HealEffect", "HealItemGainObj", "InvincibleItemGainObj_Vanish" })
+		foreach (string name in new[] { "AttackHitEffect", "PlayerDeadEffect", "EnemyAttackHitEffect2", "HealEffect", "HealItemGainObj", "InvincibleItemGainObj_Vanish" })
 			Host.AddPrefab(P + "Effects/" + name, go => go.AddComponent<DestroyTimer>());
+		// The clacker of a stage clear goes under the main camera, its particles drawn over the board.
+		Host.AddPrefab(P + "Effects/ClackerEffect", go =>
+		{
+			go.AddComponent<DestroyTimer>();
+			go.AddComponent<SetParent>().parentName = "Main Camera";
+			var sorting = go.AddComponent<EffectSortingLayer>();
+			sorting.SortingLayerName = "Effect";
+			sorting.OrderInLayer = 10;
+			Child(go, "Particle").AddComponent<ParticleSystem>();
+		});
 		Host.AddPrefab(P + "Effects/LoseLifeEffect", go =>
 		{
 			var e = go.AddComponent<LoseLifeEffect>();
@@ -137,6 +149,15 @@ public static class GamePrefabs
 		{
 			go.AddComponent<MeshRenderer>();
 			go.AddComponent<TextMesh>().text = "Ready";
+			var blink = go.AddComponent<AlphaChanger>();
+			blink.timer = new velrera.GameTimer(0.5f, velrera.GameTimer.TYPE.LOOP);
+			blink.animCurve = Bump();
+		});
+		for (int i = 0; i < Font.Length; i++) Font[i] = new Sprite { name = i.ToString(), size = new Vector2(0.3f, 0.4f) };
+		Digit = Host.AddPrefab("Game/Digit", p =>
+		{
+			p.AddComponent<SpriteRenderer>();
+			p.AddComponent<Digit>().numberFont = Font;
 		});
 		Result = Host.AddPrefab(P + "Result", go =>
 		{
@@ -148,6 +169,10 @@ public static class GamePrefabs
 			r.highScoreNumObj = Text(go, "HighScoreNum", "");
 			r.stageNumObj = Text(go, "StageNum", "");
 			r.newRecodeObj = Text(go, "NewRecord", "New Record!");
+			GameObject score = Child(go, "ResultScore", new Vector3(0f, -1.5f, 0f));
+			score.AddComponent<SpriteRenderer>().sprite = Font[0];
+			score.AddComponent<NumberDisplay>().digitPrefab = Digit;
+			score.AddComponent<DispResultScore>();
 		});
 	}
 
@@ -175,6 +200,7 @@ public static class GamePrefabs
 				new RailSet.EnemySpawnData { EnemyName = "BackEnemy", DefaultSpawnRate = 0.5f, IncreaseSpawnRate = 0.25f },
 				new RailSet.EnemySpawnData { EnemyName = "LeadEnemy", DefaultSpawnRate = 0.2f, IncreaseSpawnRate = 0.2f },
 			};
+			Child(go, "GridLine").AddComponent<GridLine>();
 			int layer = LayerMask.NameToLayer("Rail");
 			var mesh = new Mesh();
 			for (int y = 1; y <= map.Length; y++)
@@ -246,7 +272,20 @@ public static class GamePrefabs
 		var box = item.gameObject.AddComponent<BoxCollider>();
 		box.isTrigger = true;
 		box.size = new Vector3(0.4f, 0.4f, 0.4f);
-		Child(item.gameObject, "Sprite").AddComponent<SpriteRenderer>();
+		// A floating, turning sprite over a shadow that lies on the ground.
+		GameObject sprite = Child(item.gameObject, "Sprite");
+		sprite.AddComponent<SpriteRenderer>();
+		var floating = sprite.AddComponent<FloatingAnim>();
+		floating.animationCurve = Bump();
+		floating.timer = new velrera.GameTimer(1f, velrera.GameTimer.TYPE.LOOP);
+		floating.from = 0.1f;
+		floating.to = 0.3f;
+		var turn = sprite.AddComponent<ObjectRotation3D>();
+		turn.speed = 90f;
+		turn.relativeTo = Space.Self;
+		GameObject shadow = Child(item.gameObject, "Shadow");
+		shadow.AddComponent<SpriteRenderer>();
+		shadow.AddComponent<ShadowSprite>();
 	}
 
 	private static GameObject Text(GameObject parent, string name, string text)
@@ -260,6 +299,9 @@ public static class GamePrefabs
 	private static Vector3 Cell(int x, int y) { return new Vector3(0.8f * x, 0, -0.8f * y); }
 
 	private static AnimationCurve Linear() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); }
+
+	// Up and back down over a loop.
+	public static AnimationCurve Bump() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)); }
 
 	private static GameObject Child(GameObject parent, string name, Vector3 local = default(Vector3))
 	{

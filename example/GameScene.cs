@@ -132,6 +132,8 @@ public static class GameScene
 		body3.preArmObj = start.gameObject;
 
 		GameObject circle = Make("GodCircle", go.transform, Vector3.zero, 8);
+		FixRotation level = circle.AddComponent<FixRotation>();
+		level.x = level.z = true;
 		ScaleIncShader shader = circle.AddComponent<ScaleIncShader>();
 		shader.animationCurve = Linear;
 		shader.timer = new velrera.GameTimer(0.8f, velrera.GameTimer.TYPE.LOOP);
@@ -144,6 +146,11 @@ public static class GameScene
 		{
 			p.AddComponent<GUI_TapMe>();
 			p.AddComponent<TextMesh>();
+			ScaleAnim pulse = p.AddComponent<ScaleAnim>();
+			pulse.animationCurve = GamePrefabs.Bump();
+			pulse.timer = new velrera.GameTimer(0.8f, velrera.GameTimer.TYPE.LOOP);
+			pulse.from = 0.8f;
+			pulse.to = 1.2f;
 			Make("TapMe", p.transform, Vector3.zero, 0).SetActive(false);
 		});
 	}
@@ -243,17 +250,10 @@ public static class GameScene
 		Make("DispEnemyCount", null, new Vector3(3.2f, -8.2f, 0f), UI).AddComponent<TextMesh>().gameObject.AddComponent<DispEnemyCount>();
 		Make("DispLevelQuota", null, new Vector3(4.2f, -8.2f, 0f), UI).AddComponent<TextMesh>().gameObject.AddComponent<DispLevelQuota>();
 
-		var font = new Sprite[11];
-		for (int i = 0; i < font.Length; i++) font[i] = new Sprite { name = i.ToString(), size = new Vector2(0.3f, 0.4f) };
-		GameObject digit = Host.AddPrefab("Game/Digit", p =>
-		{
-			p.AddComponent<SpriteRenderer>();
-			p.AddComponent<Digit>().numberFont = font;
-		});
 		GameObject go2 = Make("ScoreDisp", null, new Vector3(6f, -8.2f, 0f), UI);
-		go2.AddComponent<SpriteRenderer>().sprite = font[0];
+		go2.AddComponent<SpriteRenderer>().sprite = GamePrefabs.Font[0];
 		NumberDisplay number = go2.AddComponent<NumberDisplay>();
-		number.digitPrefab = digit;
+		number.digitPrefab = GamePrefabs.Digit;
 		number.anchor = NumberDisplay.Anchor.RIGHT_CENTER;
 		go2.AddComponent<ScoreDisp>();
 	}

@@ -29,6 +29,8 @@ public static class Shared
 			go.AddComponent<Fade>().texture = new Texture { name = "fade" };
 			go.AddComponent<SpriteRenderer>().sortingOrder = 1000;
 			go.AddComponent<BoxCollider2D>().size = new Vector2(1000f, 1000f);
+			// The mark that turns while a scene change runs.
+			Child("Loading", go).AddComponent<submit.Rot>();
 		});
 	}
 

@@ -365,6 +365,41 @@ namespace Tests
 			Assert.NotNull(Obj("InvincibleItem(Clone)"));
 		}
 
+		// The components that the start's prefabs place: the floating item over its shadow, the
+		// clacker under the camera, the result's digits, and the grid line that removes itself.
+		[Fact]
+		public void PlacedComponentsDoTheirWorkThroughAnItemAStageClearAndAResult()
+		{
+			Play();
+			Sys.leftLife = 2;
+			Sys.score = 5;
+			Sys.AddBustedEnemyCount(1);
+			Seconds(0.25f);
+			Transform item = Obj("HealItem(Clone)").transform;
+			Transform sprite = item.FindChild("Sprite"), shadow = item.FindChild("Shadow");
+			Assert.True(item.position.y > 1f);
+			Assert.Equal(0.2f, sprite.localPosition.y, 2);
+			Assert.Equal(22.5f, sprite.localEulerAngles.y, 1);
+			Assert.Equal(0.01f, shadow.position.y, 4);
+			Assert.Equal(90f, shadow.eulerAngles.x, 1);
+
+			Clear();
+			Sys.leftEnemy = 0;
+			Host.Frames(3);
+			GameObject clacker = Obj("ClackerEffect(Clone)");
+			Assert.Equal("Main Camera", clacker.transform.parent.name);
+			Renderer particles = clacker.GetComponentInChildren<ParticleSystem>().renderer;
+			Assert.Equal("Effect", particles.sortingLayerName);
+			Assert.Equal(10, particles.sortingOrder);
+
+			Until(() => StateManager.Instance.getState() == STATE.PLAY_GAME, 600);
+			Sys.score = 12;
+			Sys.leftLife = 0;
+			Host.Frames(3);
+			Assert.Equal(new[] { "2", "1" }, Obj("ResultScore").transform.Cast<Transform>().Select(t => t.GetComponent<SpriteRenderer>().sprite.name));
+			Assert.Null(Obj("GridLine"));
+		}
+
 		[Fact]
 		public void G10_StagesLoopFromLoopStartStageOneLevelUp()
 		{

@@ -124,6 +124,7 @@ namespace UnityEngine
 		public string sortingLayerName = "Default";
 	}
 	public class MeshRenderer : Renderer { }
+	public class ParticleSystemRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
@@ -176,6 +177,8 @@ namespace UnityEngine
 		internal override void Cloned() { states = states.Select(s => new AnimationState { name = s.name, speed = s.speed }).ToList(); }
 	}
 
+	// Every particle system comes with its renderer, as in Unity.
+	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission = true;
