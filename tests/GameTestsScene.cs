@@ -150,10 +150,14 @@ namespace Tests
 		[Fact]
 		public void G9_GodButtonRisesOnTheFlagAndMakesThePlayerGodForGodTime()
 		{
-			Play();
+			Load();
+			// The cover opens by coverX from where it lies, and closes back there.
+			Obj("CoverSprite").transform.localPosition = new Vector3(5.5f, 0.5f, 0f);
+			Until(() => State.getState() == STATE.PLAY_GAME, 600);
+			Clear();
 			Sys.isGodButton = true;
 			Until(() => Sounding("foley_prop_switch_tower_my_a_01"), 90);
-			Assert.Equal(6.5f, Obj("CoverSprite").transform.localPosition.x, 3);
+			Assert.Equal(7f, Obj("CoverSprite").transform.localPosition.x, 3);
 			Seconds(0.6f);
 			Assert.Equal(0f, Obj("GodButton").transform.localPosition.y, 3);
 
@@ -168,7 +172,7 @@ namespace Tests
 			Assert.Equal(3, Sys.leftLife);
 			Seconds(1f);
 			Assert.Equal(-1f, Obj("GodButton").transform.localPosition.y, 3);
-			Assert.Equal(5f, Obj("CoverSprite").transform.localPosition.x, 3);
+			Assert.Equal(5.5f, Obj("CoverSprite").transform.localPosition.x, 3);
 
 			Seconds(9.2f);
 			Assert.Equal("MOVE", PlayerState());

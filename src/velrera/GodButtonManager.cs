@@ -111,9 +111,9 @@ public class GodButtonManager : MonoBehaviour
 				// カバーを開く演出
 				Vector3 coverPos = mInitCoverPos;
 				float rate = openCuverCurve.Evaluate( mTimer.timeRate );
-				// Cover x is the curve value times coverX, plus 5; for example, coverX 2 and curve
-				// 0.5 give x 6.
-				coverPos.x = ( coverX * rate ) + 5;
+				// Cover x is the curve value times coverX, from where the cover lay at Start; for
+				// example, coverX 2 and curve 0.5 move it 1 along x.
+				coverPos.x = ( coverX * rate ) + mInitCoverPos.x;
 				coverSprite.transform.localPosition = coverPos;
 				break;
 			case STATE.FALL_ITEM:
@@ -191,7 +191,7 @@ public class GodButtonManager : MonoBehaviour
 				// Reads the timer's inverse rate instead of timeRate, so the opening curve is
 				// traced the other way.
 				rate = openCuverCurve.Evaluate( mTimer.timeInverseRate );
-				coverPos.x = ( coverX * rate ) + 5;
+				coverPos.x = ( coverX * rate ) + mInitCoverPos.x;
 				coverSprite.transform.localPosition = coverPos;
 				break;
 		}

@@ -486,7 +486,7 @@ namespace velrera {
     // --------------------------------------------------------------
     public bool SetGod() {
       if ( mState == STATE.GOD ) return false;
-      if ( mState == STATE.MOVE ) {
+      if ( mState == STATE.MOVE || mState == STATE.STAND_UP_GOD ) {
         // 座標の取得
         mStandPos    = transform.position;
         mStandRot    = transform.rotation;
