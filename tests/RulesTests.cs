@@ -11,7 +11,7 @@ namespace Tests
 	// The rules that the jobs rest on: timers, the ranking, the rail geometry and SystemManager's lives and items.
 	public class RulesTests : HostTest
 	{
-		// Each update adds 0.3 s to a 1 s timer: "T" where Update reports time up, then timeRate after each update.
+		// Each update adds 0.3 s to a 1 s timer (ping-pong takes it back down): "T" where Update reports time up, then timeRate after each update.
 		[Theory]
 		[InlineData(false, 0, "FFFTT", new[] { 0.3f, 0.6f, 0.9f, 1f, 1f })]
 		[InlineData(false, 1, "FFFTF", new[] { 0.3f, 0.6f, 0.9f, 1f, 1f })]
@@ -21,6 +21,8 @@ namespace Tests
 		[InlineData(true, 1, "FFFTF", new[] { 0.3f, 0.6f, 0.9f, 1f, 1f })]
 		[InlineData(true, 2, "FFFTF", new[] { 0.3f, 0.6f, 0.9f, 1f, 0.3f })]
 		[InlineData(true, 3, "FFFTF", new[] { 0.3f, 0.6f, 0.9f, 0.2f, 0.5f })]
+		[InlineData(false, 4, "FFFTFFFTF", new[] { 0.3f, 0.6f, 0.9f, 1f, 0.7f, 0.4f, 0.1f, 0f, 0.3f })]
+		[InlineData(true, 4, "FFFTFFFTF", new[] { 0.3f, 0.6f, 0.9f, 1f, 0.7f, 0.4f, 0.1f, 0f, 0.3f })]
 		public void GameTimerModes(bool sub, int type, string ups, float[] rates)
 		{
 			Host.Frame(0.3f);
@@ -29,6 +31,7 @@ namespace Tests
 			{
 				Assert.Equal(ups[i] == 'T', (bool)timer.Update());
 				Assert.Equal(rates[i], (float)timer.timeRate, 4);
+				if (i == 0) Assert.Equal(0.3f, (float)timer.elapsedTime, 4);
 			}
 		}
 

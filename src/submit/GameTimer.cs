@@ -1,7 +1,7 @@
 /*
  * Measures progress toward limitTime as a 0–1 timeRate, advanced by calling Update once per frame
  * with Unity's frame delta. leftTime counts elapsed seconds upward, and the mode in type decides
- * whether reaching the limit clamps, fires once or wraps around. Reset rearms a timer.
+ * whether reaching the limit clamps, fires once, wraps around or turns back. Reset rearms a timer.
  */
 using UnityEngine;
 
@@ -25,8 +25,8 @@ namespace submit{
 
 		bool mIsPingPongUp=true;		// 핑퐁 업
 
-		public float elapsedTime{		// 경과 시간 ( 제한 시간 - 남은 시간 )
-			get{return limitTime-leftTime;}
+		public float elapsedTime{		// 경과 시간 ( leftTime 이 위로 센다 )
+			get{return leftTime;}
 		}
 
 		public GameTimer(){}
@@ -105,6 +105,15 @@ namespace submit{
 
 					timeRate=leftTime/limitTime;
 					break;
+
+				case TYPE.LOOP_PINGPONG:
+					// The count stops at either end, reports time up there and turns back.
+					leftTime=Mathf.Clamp(leftTime, 0f, limitTime);
+					timeRate=leftTime/limitTime;
+					mIsTimeUp=mIsPingPongUp ? (timeRate>=1f) : (timeRate<=0f);
+					if(mIsTimeUp)
+						mIsPingPongUp=!mIsPingPongUp;
+					break;
 			}
 
 			return mIsTimeUp;
@@ -115,6 +124,7 @@ namespace submit{
 			leftTime=0f;
 			timeRate=0f;
 			mIsEndOneShot=false;
+			mIsPingPongUp=true;
 		}
 
 		public void SetFullTime(){

@@ -38,7 +38,7 @@ namespace velrera
         private bool mIsPingPongUp = true;  //PingPong時に遅延減産か、加算か
         public float timeRate { get; private set; }               //残り時間の比率
         public float timeInverseRate { get { return 1f - timeRate; } } //逆残り時間の比率
-        public float elapsedTime { get { return limitTime - leftTime; } }    //経過時間
+        public float elapsedTime { get { return leftTime; } }    //経過時間
 
         public GameTimer()
         {
@@ -127,6 +127,16 @@ namespace velrera
                     }
                     timeRate = leftTime / limitTime;
                     break;
+                // 往復。両端で止まり、timeUpを返して向きを変える。
+                case TYPE.LOOP_PINGPONG:
+                    leftTime = Mathf.Clamp(leftTime, 0f, limitTime);
+                    timeRate = leftTime / limitTime;
+                    mIsTimeUp = mIsPingPongUp ? (timeRate >= 1f) : (timeRate <= 0f);
+                    if (mIsTimeUp)
+                    {
+                        mIsPingPongUp = !mIsPingPongUp;
+                    }
+                    break;
             }
             return mIsTimeUp;
         }
@@ -135,6 +145,7 @@ namespace velrera
             leftTime = 0;
             timeRate = 0;
             mIsEndOneShot = false;
+            mIsPingPongUp = true;
         }
 
         /// <summary>
