@@ -85,6 +85,7 @@ public	class	SoundEnvInterfaceIOS	:	MonoBehaviour	{
 		if	(isHeadPhoneIn	&&	!isHeadPhoneInOld	&&	!isMusicPlaying)	{
 			//	他アプリがサウンドを出している場合は抜き差し処理しない
 			isHeadPhonePluggedIn	=	true;
+			isHeadPhonePluggedOut	=	false;
 			Debug.Log("HeadPhonePluggedIn!!");
 			gameObject.GetComponent<SoundEnvInterface>().SoundAllMute(false);
 			isHeadPhoneInOld	=	isHeadPhoneIn;
