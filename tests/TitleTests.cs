@@ -199,7 +199,7 @@ namespace Tests
 			Assert.Equal("bgm_off", Sprite("BGMSwitch"));
 			Assert.Equal("bgm_off_push", Find("BGMSwitch").GetComponent<ButtonBase>().pushSprite.name);
 			Assert.Contains("m01_stage_speaker_intro_loop_sus (silent)", Sounds());
-			Run("wait 2", "tap BGMSwitch");
+			Run("wait 8", "tap BGMSwitch");	// after ButtonBase's 0.1 s delay
 			Assert.True(SystemManager.Instance.onBGM);
 			Assert.False(Sound.BGM.Mute);
 			Assert.Equal("bgm_on", Sprite("BGMSwitch"));
@@ -238,12 +238,12 @@ namespace Tests
 			Load();
 			Run("tap OptionButton", "wait 40", "tap PlayBGMButton");
 			Assert.True(Heard("j_result_speaker"));
-			Run("tap StopBGMButton");
+			Run("wait 8", "tap StopBGMButton");
 			Assert.False(Heard("j_result_speaker"));
 			Assert.True(Sound.BGM.IsPause("j_result_speaker"));
-			Run("tap PlaySEButton");
+			Run("wait 8", "tap PlaySEButton");
 			Assert.True(Heard("voice_male_kids_my_b_01"));
-			Run("tap StopSEButton");
+			Run("wait 8", "tap StopSEButton");
 			Assert.False(Heard("voice_male_kids_my_b_01"));
 
 			// The sound test's GUI buttons: BGM play, pause, stop; SE play, stop; BGM and SE mute.

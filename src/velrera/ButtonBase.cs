@@ -14,8 +14,10 @@ namespace velrera
 		/// <summary>タップの入力を受け付け可能にする間隔。</summary>
 		public float delayTime = 0.1f;
 		
-        // ディレイ用タイマー
+        // ディレイ用タイマー (全ボタンで共有し、1フレームに1回だけ進める)
         private static GameTimer delayTimer = new GameTimer();
+        private static int delayTimerFrame = -1;
+        private static bool delayTimerUp;
 
         private static string pushSoundName = "ui_touch_enter_my_h_01";
         #endregion
@@ -28,7 +30,11 @@ namespace velrera
         void Update()
         {
             if (delayTimer == null) { mCanPush = true; }
-            else { mCanPush = delayTimer.Update(); }
+            else
+            {
+                if (delayTimerFrame != Time.frameCount) { delayTimerFrame = Time.frameCount; delayTimerUp = delayTimer.Update(); }
+                mCanPush = delayTimerUp;
+            }
         }
 
         void OnButtonTapDown()
