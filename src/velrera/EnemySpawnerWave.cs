@@ -301,6 +301,9 @@ namespace velrera {
 			if(mEnemy){
 				Destroy(mEnemy.gameObject);
 				mEnemy = null;
+				if(mCatcher) Destroy(mCatcher);
+				if(mArrow) Destroy(mArrow);
+				mCatcher = mArrow = null;
 				mState = State.Idle;
 			}
 		}
