@@ -42,7 +42,7 @@ namespace velrera
         {
             dispNum = num;
 
-            int length = num.ToString().Length;
+            int length = Mathf.Max(num, 0).ToString().Length;
             if (length != transform.childCount)
             {
                 CreateDigit(length);
@@ -89,16 +89,16 @@ namespace velrera
 
                 switch (anchor)
                 {
-                    // 右端が軸
-                    case Anchor.RIGHT_CENTER:
+                    // 左端が軸
+                    case Anchor.LEFT_CENTER:
                         child.transform.localPosition += new Vector3((mFontWidth + margin) * (childCount - 1) / mScale, 0, 0);
                         break;
                     // 真ん中が軸
                     case Anchor.CENTER_CENTER:
                         child.transform.localPosition += new Vector3((mFontWidth + margin) * (childCount - 1) * 0.5f / mScale, 0, 0);
                         break;
-                    // 左端が軸。何もせず。
-                    case Anchor.LEFT_CENTER:
+                    // 右端が軸。何もせず。
+                    case Anchor.RIGHT_CENTER:
                     default:
                         break;
                 }
