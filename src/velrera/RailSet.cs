@@ -40,7 +40,7 @@ namespace velrera
 			public float	DefaultSpawnRate = 0;
 			public float	IncreaseSpawnRate = 0;
 			public float getSpawnRate( int level ){
-				return Mathf.Max( DefaultSpawnRate + IncreaseSpawnRate * level );
+				return Mathf.Max( 0f, DefaultSpawnRate + IncreaseSpawnRate * level );
 			}
 		}
 		public EnemySpawnData[] EnemyData;
