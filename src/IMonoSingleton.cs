@@ -15,16 +15,16 @@ public class IMonoSingleton<T> : MonoBehaviour
             if (mInstance != null){return mInstance;}
 
             // Tの検索
-            T orj = FindObjectOfType(typeof(T)) as T;
+            T obj = FindObjectOfType(typeof(T)) as T;
 
             // 見つからなかった場合はログを出す
-            if (orj == null)
+            if (obj == null)
             {
                 Debug.Log(typeof(T).ToString() + "is nothing");
             }
             else
             {
-                mInstance = orj;
+                mInstance = obj;
             }
 
             return mInstance;

@@ -119,7 +119,7 @@ namespace Tests
 			Assert.Null(Obj("TapGuide(Clone)"));
 			Seconds(0.3f);
 			Assert.Equal("STAND_UP_GOD", PlayerState());
-			Assert.True(Hero.isInvisible());
+			Assert.True(Hero.isInvincible());
 			GameObject model = Hero.chrPlayer.transform.GetChild(0).gameObject;
 			bool shown = model.activeSelf;
 			Host.Frame();
@@ -128,7 +128,7 @@ namespace Tests
 			Assert.Equal(2, Sys.leftLife);
 			Seconds(2.1f);
 			Assert.Equal("MOVE", PlayerState());
-			Assert.False(Hero.isInvisible());
+			Assert.False(Hero.isInvincible());
 			Assert.True(model.activeSelf);
 		}
 
@@ -164,7 +164,7 @@ namespace Tests
 			Tap("GodButton");
 			Host.Frame();
 			Assert.Equal("GOD", PlayerState());
-			Assert.True(Hero.isInvisible());
+			Assert.True(Hero.isInvincible());
 			Assert.False(Sys.isGodButton);
 			Assert.True(Hero.godObj.transform.GetChild(0).gameObject.activeSelf);
 			Assert.True(Sounding("m02_powerUp_speaker"));
@@ -176,7 +176,7 @@ namespace Tests
 
 			Seconds(9.2f);
 			Assert.Equal("MOVE", PlayerState());
-			Assert.False(Hero.isInvisible());
+			Assert.False(Hero.isInvincible());
 			Assert.False(Hero.godObj.transform.GetChild(0).gameObject.activeSelf);
 		}
 

@@ -375,8 +375,8 @@ public class SEController : SoundObject
 
 		if (this.OutParallelQueue(name, ref parallelQueue))
 		{
-			SEPlayer play2 = parallelQueue.Play(position);
-			if (play2 != null) return new Handle(play2.id);
+			SEPlayer playSe = parallelQueue.Play(position);
+			if (playSe != null) return new Handle(playSe.id);
 		}
 
 		return null;
@@ -737,18 +737,18 @@ public class SEController : SoundObject
 		// multiplies by.
 		this.master = this.GetComponentInParent<SoundController>();
 
-		// sui is the next free handle id, shared by originals and clones. E.g. a first player with
+		// nextId is the next free handle id, shared by originals and clones. E.g. a first player with
 		// two ParallelAttenuate entries gets id 0 and its clones 1 and 2, and the next player gets
 		// 3.
-		int sui = 0;
+		int nextId = 0;
 		// Collected before any cloning, so clones made below are never treated as originals.
 		SEPlayer[] seList = this.GetComponentsInChildren<SEPlayer>();
 		foreach (var se in seList)
 		{
 			se.master = this;
-			se.id = sui;
-			this.SEHandleTable[sui] = se;
-			++sui;
+			se.id = nextId;
+			this.SEHandleTable[nextId] = se;
+			++nextId;
 			this.SETable[se.name] = se;
 
 			if (se.ParallelAttenuate.Count > 0)
@@ -761,9 +761,9 @@ public class SEController : SoundObject
 					// serialized settings, including the list.
 					parallelArray[i] = Instantiate(se) as SEPlayer;
 
-					parallelArray[i].id = sui;
-					this.SEHandleTable[sui] = parallelArray[i];
-					sui++;
+					parallelArray[i].id = nextId;
+					this.SEHandleTable[nextId] = parallelArray[i];
+					nextId++;
 				}
 
 				for (int i = 0; i < parallelArray.Length; i++)

@@ -31,7 +31,7 @@ namespace velrera
 				}
 
 				// プレイヤーが回避しているなら
-				if( col.GetComponent<Player>().isInvisible() || mState == STATE.TURN ){
+				if( col.GetComponent<Player>().isInvincible() || mState == STATE.TURN ){
 					mAttackedDir = (col.gameObject.transform.position - this.gameObject.transform.position).normalized;
 					mState = STATE.FLYING;
 					this.GetComponent<CapsuleCollider>().enabled = false;
@@ -73,7 +73,7 @@ namespace velrera
 			float cosTheta = Vector3.Dot( toForward, toCol );
 
 			// cosTheta が (180 - mAttackAngle)度の余弦よりも小さいなら(角度的に後方なら)
-			bool isNot = cosTheta < Mathf.Cos( Mathf.PI * (180.0f - mAttackAngle) / 180.0f );
+			bool isBehind = cosTheta < Mathf.Cos( Mathf.PI * (180.0f - mAttackAngle) / 180.0f );
 
 
 			//相手の前進向きベクトルを正規化
@@ -86,7 +86,7 @@ namespace velrera
 			// cosTheta が91度の余弦よりも大きいなら
 			bool isSame = cosTheta > Mathf.Cos( Mathf.PI * 91.0f / 180.0f );
 
-			return isNot && isSame;
+			return isBehind && isSame;
 
 		}
 

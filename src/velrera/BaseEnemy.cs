@@ -217,7 +217,7 @@ namespace velrera
 				}
 
 				// プレイヤーが回避しているなら
-				if( col.GetComponent<Player>().isInvisible() || mState == STATE.TURN ){
+				if( col.GetComponent<Player>().isInvincible() || mState == STATE.TURN ){
 					mAttackedDir = (col.gameObject.transform.position - this.gameObject.transform.position).normalized;
 					mState = STATE.FLYING;
 					this.GetComponent<CapsuleCollider>().enabled = false;

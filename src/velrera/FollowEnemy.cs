@@ -7,7 +7,7 @@ namespace velrera{
 				if( !col.GetComponent<Player>().isHit() ){
 					return;
 				}
-				if( col.GetComponent<Player>().isInvisible() ){
+				if( col.GetComponent<Player>().isInvincible() ){
 					transform.parent.GetComponent<LeadEnemy>().addDamage( (col.gameObject.transform.position - gameObject.transform.position ).normalized );
 					return;
 				}

@@ -50,14 +50,14 @@ namespace velrera {
             
             // 設定したスピードの定数倍(+ラットの倍率)分前に移動する.
             mTimerOnCurrentRail += 0.016666668f * SpeedRate * (mIsReverse ? -1.0f : 1.0f) * mGearSpeed;
-            Rail currentThroughTime = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
-            while ((mTimerOnCurrentRail < 0.0f && mIsReverse == true) || (mTimerOnCurrentRail >= currentThroughTime.getThroughTime() && mIsReverse == false)) {
+            Rail rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
+            while ((mTimerOnCurrentRail < 0.0f && mIsReverse == true) || (mTimerOnCurrentRail >= rail.getThroughTime() && mIsReverse == false)) {
 
-                mTimerOnCurrentRail = mIsReverse ? -mTimerOnCurrentRail : mTimerOnCurrentRail - currentThroughTime.getThroughTime();
+                mTimerOnCurrentRail = mIsReverse ? -mTimerOnCurrentRail : mTimerOnCurrentRail - rail.getThroughTime();
 
                 // 次のレールの場所を渡します.
                 int dirX, dirY;
-                currentThroughTime.getNextRailDir(out dirX, out dirY, mEnterPos, mPointID, mIsReverse);
+                rail.getNextRailDir(out dirX, out dirY, mEnterPos, mPointID, mIsReverse);
 
                 // 次の場所に行きます.
                 mCurrentPosX += dirX;
@@ -73,12 +73,12 @@ namespace velrera {
                 }
 
                 // 逆走したら色々逆転.
-                currentThroughTime = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
-                mIsReverse = (currentThroughTime.getReverse() & mEnterPos) != 0;
+                rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
+                mIsReverse = (rail.getReverse() & mEnterPos) != 0;
 
                 mPointID = mLeadTrain.getBefPointID();
 
-                mTimerOnCurrentRail = mIsReverse ? currentThroughTime.getThroughTime() - mTimerOnCurrentRail : mTimerOnCurrentRail;
+                mTimerOnCurrentRail = mIsReverse ? rail.getThroughTime() - mTimerOnCurrentRail : mTimerOnCurrentRail;
 
             }
 

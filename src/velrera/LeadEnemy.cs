@@ -12,7 +12,7 @@ public class LeadEnemy : BaseEnemy{
 	public void OnTriggerStay(Collider col){
 		if(col.gameObject.layer == mPlayerLayer){
 			if(!col.GetComponent<Player>().isHit())return;
-			if(col.GetComponent<Player>().isInvisible()){
+			if(col.GetComponent<Player>().isInvincible()){
 				addDamage((col.gameObject.transform.position - this.gameObject.transform.position).normalized);
 			}else{
 				if(isIntersectedFromBehind(col.gameObject)){

@@ -178,12 +178,12 @@ public class PauseButton : MonoBehaviour
 
 		// True when the pause screen is not already showing, which stops a second pause over an
 		// open one.
-		bool isObjActive	= ( obj.activeSelf == false );		// ポーズ画面が表示されていない中で
+		bool isObjInactive	= ( obj.activeSelf == false );		// ポーズ画面が表示されていない中で
 		bool isPauseStatus	= pauseStatus;						// ポーズ(バックグラウンド移行)したことがある
 
 		// pauseStatus is true on going to the background and false on return, so only leaving the
 		// app pauses.
-		if ( isGame && isObjActive && isPauseStatus )
+		if ( isGame && isObjInactive && isPauseStatus )
 		{	// 一時停止する前に歩行音を止める
 			Sound.SE.StopByOrder( "foley_movement_robot_walk_w_a_01_lp" , -1 );
 

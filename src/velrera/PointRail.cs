@@ -39,10 +39,10 @@ namespace velrera
 
 				if (!Locked)
 				{
-					GameObject preTileRenderer = (Resources.Load("velrera/Prefabs/PointFloorTile") as GameObject);
-					preTileRenderer = Instantiate(preTileRenderer, transform.position, preTileRenderer.transform.rotation) as GameObject;
-					preTileRenderer.transform.parent = transform;
-					mTileRenderer = preTileRenderer.GetComponent<SpriteRenderer>();
+					GameObject tileObj = (Resources.Load("velrera/Prefabs/PointFloorTile") as GameObject);
+					tileObj = Instantiate(tileObj, transform.position, tileObj.transform.rotation) as GameObject;
+					tileObj.transform.parent = transform;
+					mTileRenderer = tileObj.GetComponent<SpriteRenderer>();
 					usualTileCol = mTileRenderer.color;
 
 					// 鉄塔の上に来た時に微妙にずらす

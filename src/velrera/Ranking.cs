@@ -108,17 +108,17 @@ namespace velrera
 			int inputScore = score;
 			string inputName = name;
 			
-			bool isInputma = false;
+			bool isInserted = false;
 			
 			for (int i=0; i<rankNum; i++) {
 				int rankScore = scores[i];
 				string rankName = names[i];
-				if ( rankScore < inputScore || isInputma) {
+				if ( rankScore < inputScore || isInserted) {
 					scores[i] = inputScore;
 					names[i] = inputName;
 					inputScore = rankScore;
 					inputName = rankName;
-					isInputma = true;
+					isInserted = true;
 				}
 			}
 			

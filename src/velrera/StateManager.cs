@@ -68,7 +68,7 @@ namespace velrera
         // 状態が変わっているか
         private bool mIsChangeState;
         // ステージ移動の状態
-        private MOVE_STAGE_STATE mMoveStateState;
+        private MOVE_STAGE_STATE mMoveStageState;
         private GameTimer mTimer = new GameTimer(); // だいたい汎用タイマー
         public GameObject readyPrefab;      // 準備画面のプレハブ
         public GameObject resultPrefab;     // リザルト画面のプレハブ
@@ -103,7 +103,7 @@ namespace velrera
             // ゲームの状態をスタート中にする
             ChangeState(STATE.START);
             // ステージ移動の状態をプレイヤーをおろすに
-            mMoveStateState = MOVE_STAGE_STATE.PUT_PLAYER;
+            mMoveStageState = MOVE_STAGE_STATE.PUT_PLAYER;
 
             // プレイヤーの情報の取得
             GameObject player = GameObject.Find("Player");
@@ -192,7 +192,7 @@ namespace velrera
                     && mPlayer.getIsCanMoveStage())
                 {
                     // ステージ移動の状態をキャッチャーを降ろす状態から
-                    mMoveStateState = MOVE_STAGE_STATE.CATCHER_DOWN;
+                    mMoveStageState = MOVE_STAGE_STATE.CATCHER_DOWN;
                     // ゲームの状態をステージ移動の状態に
                     ChangeState(STATE.MOVE_STAGE);
               
@@ -257,7 +257,7 @@ namespace velrera
         /// <returns>MOVE_STAGE状態</returns>
         public MOVE_STAGE_STATE getMoveStageState()
         {
-            return mMoveStateState;
+            return mMoveStageState;
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace velrera
             GameObject player = GameObject.Find("Player");
 
             // switchで使うのはenum型と文字列型(C#だけっぽい)
-            switch (mMoveStateState)
+            switch (mMoveStageState)
             {
             case MOVE_STAGE_STATE.CATCHER_DOWN:
             {
@@ -311,7 +311,7 @@ namespace velrera
                     mMoveStageTimer += Time.deltaTime;
                     if (mMoveStageTimer >= 0.5f)
                     {
-                        mMoveStateState = MOVE_STAGE_STATE.FADE_OUT;
+                        mMoveStageState = MOVE_STAGE_STATE.FADE_OUT;
                     }
                 }
             } break;
@@ -344,7 +344,7 @@ namespace velrera
                 {
                     SpriteRenderer sr = mFadeMask.transform.GetChild(0).GetComponent<SpriteRenderer>();
                     sr.color = Color.black;
-                    mMoveStateState = MOVE_STAGE_STATE.CHANGE_STAGE;
+                    mMoveStageState = MOVE_STAGE_STATE.CHANGE_STAGE;
 
                     // 残っているアイテムの削除
                     Item[] remainItemArr = FindObjectsOfType<Item>();
@@ -367,7 +367,7 @@ namespace velrera
                 RailManager.Instance.initNextStage();
 
                 // ステージ切り替え状態からフェードイン状態に
-                mMoveStateState = MOVE_STAGE_STATE.FADE_IN;
+                mMoveStageState = MOVE_STAGE_STATE.FADE_IN;
                 mMoveStageTimer = 0;
 
                 //敵のレベルアップ
@@ -412,7 +412,7 @@ namespace velrera
                 {
                     Destroy(mFadeMask);
                     mFadeMask = null;
-                    mMoveStateState = MOVE_STAGE_STATE.PUT_PLAYER;
+                    mMoveStageState = MOVE_STAGE_STATE.PUT_PLAYER;
                     mCatcher.transform.rotation = Quaternion.Euler(new Vector3(0, player.transform.rotation.eulerAngles.y, 0));
                 }
             } break;
@@ -440,7 +440,7 @@ namespace velrera
                 {
                     // プレイヤー地上におりた時の処理
                     mCatcher.transform.GetChild(0).GetComponent<Animator>().Play("Release");
-                    mMoveStateState = MOVE_STAGE_STATE.CATCHER_UP;
+                    mMoveStageState = MOVE_STAGE_STATE.CATCHER_UP;
                     mMoveStageTimer = 0;
 
                     // クレーンの爪が開くSE

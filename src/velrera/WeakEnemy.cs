@@ -13,7 +13,7 @@ namespace velrera {
     {
       if ( col.gameObject.layer == mPlayerLayer ) {
         if ( !col.GetComponent<Player>().isHit() ) return;
-        if ( col.GetComponent<Player>().isInvisible() || mState == STATE.TURN ) {
+        if ( col.GetComponent<Player>().isInvincible() || mState == STATE.TURN ) {
           // 無敵時は
           mAttackedDir = (col.gameObject.transform.position - gameObject.transform.position).normalized;
           mState = STATE.FLYING;
