@@ -61,7 +61,7 @@ public class LeadEnemy : BaseEnemy{
     mState = STATE.FLYING;
     transform.GetComponent<CapsuleCollider>().enabled = false;
     transform.GetComponent<SphereCollider>().enabled = false;
-    ((FollowEnemy)transform.FindChild("EnemyFollow").GetComponent<FollowEnemy>()).addDamage(vec);
+    transform.FindChild("EnemyFollow").GetComponent<FollowEnemy>().addDamage(vec);
   }
 }
 }

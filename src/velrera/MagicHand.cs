@@ -40,7 +40,7 @@ public class MagicHand : MonoBehaviour {
 	void Update () {
 		switch(type){
 		case TYPE.START:
-			bool isPlaying = timer.Update();
+			timer.Update();
 			float tmpAngle = firstAngle + animCurve.Evaluate(timer.timeRate) * (moreLengthAngle - firstAngle);
 			leftObj.transform.localEulerAngles = tmpAngle * Vector3.up;
 			centerPos = this.transform.localPosition;

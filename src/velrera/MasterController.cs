@@ -45,8 +45,8 @@ public 		class MasterController : MonoBehaviour
 		Vector3 pos = transform.position;
 		oldPos = pos;
 		
-		float	screenScreleWidth = Screen.width - Screen.height * 1.5f;
-		pos.x -= screenScreleWidth * 0.5f * 640f / Screen.height;
+		float	screenExtraWidth = Screen.width - Screen.height * 1.5f;
+		pos.x -= screenExtraWidth * 0.5f * 640f / Screen.height;
 		transform.position = pos;
 
 		mPlayerTrain = GameObject.Find("Player").GetComponent<Train>();
@@ -80,8 +80,7 @@ public 		class MasterController : MonoBehaviour
 			int layerMask = 1 << mUILayer;
 
 			Ray	ray = mGUICamera.ScreenPointToRay( tapPos );
-			RaycastHit2D	hit= new RaycastHit2D();
-			hit = Physics2D.GetRayIntersection( ray, 100f, layerMask );
+			RaycastHit2D	hit = Physics2D.GetRayIntersection( ray, 100f, layerMask );
 			if( hit.transform != null ){
 				for (int j = 1; j <= GearNum; ++j)
 				{
@@ -165,12 +164,10 @@ public 		class MasterController : MonoBehaviour
 
 	void SetPosByChangeScreenSize()
 	{
-		Vector3	pos = Vector3.zero;
+		Vector3	pos = oldPos;
 		
-		pos = oldPos;
-		
-		float	screenScreleWidth = Screen.width - Screen.height * 1.5f;
-		pos.x -= screenScreleWidth * 0.5f * 640f / Screen.height;
+		float	screenExtraWidth = Screen.width - Screen.height * 1.5f;
+		pos.x -= screenExtraWidth * 0.5f * 640f / Screen.height;
 		transform.position = pos;
 
 		mMaxSpeedPos = transform.FindChild("Gear5").position;

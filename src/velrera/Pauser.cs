@@ -6,7 +6,7 @@ namespace velrera
 {
 	public class Pauser : MonoBehaviour {
 		// ポーズ中にとめておきたいコンポーネント
-		private Behaviour[]     mPauseBheavs;
+		private Behaviour[]     mPauseBehavs;
 		private Rigidbody[]     mRigidbodies;
 		private Vector3[]       mRigidbodyVels;
 		private Vector3[]       mRigidbodyAngleVels;
@@ -27,17 +27,17 @@ namespace velrera
 		}
 
 		protected void OnPause() {
-			if (mPauseBheavs != null) { return; }
+			if (mPauseBehavs != null) { return; }
 
-			mPauseBheavs = Array.FindAll(
+			mPauseBehavs = Array.FindAll(
 				GetComponentsInChildren<Behaviour>(),
 				(Behaviour obj) => {
 					return obj.enabled;
 				});
 			// もともと動いているコンポーネントだけをリストに入れる
 
-			foreach (Behaviour bheav in mPauseBheavs) {
-				bheav.enabled = false;
+			foreach (Behaviour behav in mPauseBehavs) {
+				behav.enabled = false;
 			}
 
 			mRigidbodies = Array.FindAll(
@@ -106,13 +106,13 @@ namespace velrera
 		}
 
 		protected void OnResume() {
-			if (mPauseBheavs == null) { return; }
+			if (mPauseBehavs == null) { return; }
 
-			foreach (Behaviour bheav in mPauseBheavs) {
+			foreach (Behaviour behav in mPauseBehavs) {
 				// 破棄されている場合があるので確認する
-				if ((bool)bheav) {
+				if (behav) {
 					// 動きを再開する
-					bheav.enabled = true;
+					behav.enabled = true;
 				}
 			}
 
@@ -156,7 +156,7 @@ namespace velrera
 
 			}
 
-			mPauseBheavs     = null;
+			mPauseBehavs     = null;
 			mRigidbodies     = null;
 			mRigidbodyVels    = null;
 			mRigidbodyAngleVels = null;

@@ -63,14 +63,13 @@ namespace velrera
 		{
 
 			mRot = (byte)Mathf.RoundToInt(transform.rotation.eulerAngles.y / 90);
-			mConnection = (RailManager.MapChipConnection)((byte)(((byte)mConnection >> mRot | (byte)mConnection << (4 - mRot)) & 0xf));
-			mReverse = (RailManager.MapChipConnection)((byte)(((byte)mReverse >> mRot | (byte)mReverse << (4 - mRot)) & 0xf));
+			mConnection = (RailManager.MapChipConnection)(((byte)mConnection >> mRot | (byte)mConnection << (4 - mRot)) & 0xf);
+			mReverse = (RailManager.MapChipConnection)(((byte)mReverse >> mRot | (byte)mReverse << (4 - mRot)) & 0xf);
 		}
 
 		protected RailManager.MapChipConnection ReverseRotateDirectionFlag(RailManager.MapChipConnection input)
 		{
-			RailManager.MapChipConnection result = (RailManager.MapChipConnection)((byte)(((byte)input << mRot | (byte)input >> (4 - mRot)) & 0xf));
-			return result;
+			return (RailManager.MapChipConnection)(((byte)input << mRot | (byte)input >> (4 - mRot)) & 0xf);
 		}
 
 
@@ -145,9 +144,9 @@ namespace velrera
 
 		}
 
-		protected Vector3 rotateToRailDirectionPos(Vector3 rot)
+		protected Vector3 rotateToRailDirectionPos(Vector3 pos)
 		{
-			return transform.rotation * rot;
+			return transform.rotation * pos;
 		}
 
 		protected Vector3 rotateToRailDirectionRot(Vector3 rot)
@@ -218,7 +217,7 @@ namespace velrera
 			pos = posRelative + transform.position;
 
 			Vector3 rotRelative = getRotationFromEnterPos(enterPos);
-			if ((byte)((byte)enterPos & (byte)mReverse) != 0)
+			if ((enterPos & mReverse) != 0)
 			{
 				rotRelative.y -= 90 * (1 - quotient);
 			}
@@ -243,7 +242,7 @@ namespace velrera
 			pos = posRelative + transform.position;
 
 			Vector3 rotRelative = getRotationFromEnterPos(enterPos);
-			if ((byte)((byte)enterPos & (byte)mReverse) != 0)
+			if ((enterPos & mReverse) != 0)
 			{
 				rotRelative.y += 90 * (1 - quotient);
 			}

@@ -42,7 +42,7 @@ namespace velrera {
     // Use this for initialization
     protected void Start() {
       Rail rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
-      mIsReverse = (((byte)rail.getReverse() & (byte)mEnterPos) != 0);
+      mIsReverse = ((rail.getReverse() & mEnterPos) != 0);
       if (mIsReverse) mTimerOnCurrentRail = rail.getThroughTime();
 
       setPositionAndRotation();
@@ -75,7 +75,7 @@ namespace velrera {
         else mEnterPos = RailManager.MapChipConnection.Downward;
         rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
 
-        mIsReverse = (((byte)rail.getReverse() & (byte)mEnterPos) != 0);
+        mIsReverse = ((rail.getReverse() & mEnterPos) != 0);
         mPointID = rail.getPointID(mEnterPos, mIsReverse);
         mTimerOnCurrentRail = mIsReverse ? rail.getThroughTime() - mTimerOnCurrentRail : mTimerOnCurrentRail;
       }
@@ -124,14 +124,14 @@ namespace velrera {
       TargetSpeedRate = SpeedRate = DefaultSpeedRate;
     }
     
-    public void setPositionOnRail(RailManager.MapChipConnection pos, int x, int y, byte pointID = (byte)255, float timer = -1.0f) {
+    public void setPositionOnRail(RailManager.MapChipConnection pos, int x, int y, byte pointID = 255, float timer = -1.0f) {
       mEnterPos = pos;
       mCurrentPosX = x;
       mCurrentPosY = y;
 
       Rail rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
 
-      mIsReverse = (((byte)rail.getReverse() & (byte)mEnterPos) != 0);
+      mIsReverse = ((rail.getReverse() & mEnterPos) != 0);
       if (pointID == 255) {
         mPointID = rail.getPointID(mEnterPos, mIsReverse);
       } else {

@@ -36,7 +36,7 @@ namespace velrera {
       mEnterPos = pos;
       
       Rail rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
-      mIsReverse = (((byte)rail.getReverse() & (byte)mEnterPos) != 0);
+      mIsReverse = ((rail.getReverse() & mEnterPos) != 0);
       mTimerOnCurrentRail += (1.0f / 60.0f) * SpeedRate  * (mIsReverse ? -1.0f : 1.0f) * mGearSpeed;
 
       while (mTimerOnCurrentRail < 0 && mIsReverse || mTimerOnCurrentRail >= rail.getThroughTime() && !mIsReverse) {
@@ -54,7 +54,7 @@ namespace velrera {
         else mEnterPos = RailManager.MapChipConnection.Downward;
         rail = RailManager.Instance.getRail(mCurrentPosX, mCurrentPosY);
 
-        mIsReverse = (((byte)rail.getReverse() & (byte)mEnterPos) != 0);
+        mIsReverse = ((rail.getReverse() & mEnterPos) != 0);
         mPointID = rail.getPointID(mEnterPos, mIsReverse);
         mTimerOnCurrentRail = mIsReverse ? rail.getThroughTime() - mTimerOnCurrentRail : mTimerOnCurrentRail;
       }
