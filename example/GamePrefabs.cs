@@ -296,7 +296,7 @@ public static class GamePrefabs
 		return go;
 	}
 
-	private static Vector3 Cell(int x, int y) { return new Vector3(0.8f * x, 0, -0.8f * y); }
+	private static Vector3 Cell(int x, int y) { return new Vector3(RailManager.MapChipSize * x, 0, -RailManager.MapChipSize * y); }
 
 	private static AnimationCurve Linear() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); }
 

@@ -42,10 +42,10 @@ namespace velrera
             Debug.LogError("EnemySpawner: Do not use this!");
 
             Vector3 trPos = transform.position;
-            posX = Mathf.RoundToInt(trPos.x / 0.8f);
-            posY = -Mathf.RoundToInt(trPos.z / 0.8f);
-            trPos.x = 0.8f * Mathf.Round(trPos.x / 0.8f);
-            trPos.z = 0.8f * Mathf.Round(trPos.z / 0.8f);
+            posX = Mathf.RoundToInt(trPos.x / RailManager.MapChipSize);
+            posY = -Mathf.RoundToInt(trPos.z / RailManager.MapChipSize);
+            trPos.x = RailManager.MapChipSize * Mathf.Round(trPos.x / RailManager.MapChipSize);
+            trPos.z = RailManager.MapChipSize * Mathf.Round(trPos.z / RailManager.MapChipSize);
             trPos.y = 0.0f;
             transform.position = trPos;
             transform.rotation = Quaternion.Euler(Vector3.zero);

@@ -10,8 +10,8 @@ namespace velrera {
 			Debug.LogError("EnemySpawnerOnce: Do not use this!");
 
 			Vector3 trPos = transform.position;
-			int posX = Mathf.RoundToInt(trPos.x / 0.8f);
-			int posY = -Mathf.RoundToInt(trPos.z / 0.8f);
+			int posX = Mathf.RoundToInt(trPos.x / RailManager.MapChipSize);
+			int posY = -Mathf.RoundToInt(trPos.z / RailManager.MapChipSize);
 
 			GameObject newEnemy = Instantiate(Resources.Load("velrera/Prefabs/Enemy/" + EnemyName) as GameObject) as GameObject;
 			newEnemy.transform.parent = this.transform;

@@ -23,8 +23,8 @@ public class ItemSpawner : MonoBehaviour {
 
 	private void Start() {
 	 	Vector3 pos = transform.position;
-	 	pos.x = 0.8f * Mathf.Round(pos.x / 0.8f);
-	 	pos.z = 0.8f * Mathf.Round(pos.z / 0.8f);
+	 	pos.x = RailManager.MapChipSize * Mathf.Round(pos.x / RailManager.MapChipSize);
+	 	pos.z = RailManager.MapChipSize * Mathf.Round(pos.z / RailManager.MapChipSize);
 	 	pos.y = 0.0f;
 	 	transform.position = pos;
 	 }

@@ -38,8 +38,8 @@ namespace velrera
 		{
 			// 座標を0.8区切りに
 			Vector3 mapposition = transform.position;
-			mapposition.x = 0.8f * Mathf.Round(mapposition.x / 0.8f);
-			mapposition.z = 0.8f * Mathf.Round(mapposition.z / 0.8f);
+			mapposition.x = RailManager.MapChipSize * Mathf.Round(mapposition.x / RailManager.MapChipSize);
+			mapposition.z = RailManager.MapChipSize * Mathf.Round(mapposition.z / RailManager.MapChipSize);
 			mapposition.y = 0;
 			transform.position = mapposition;
 
@@ -76,8 +76,8 @@ namespace velrera
 		void SendInfoToManager()
 		{
 			// railManagerにRailFlagテーブルの番地を伝える
-			int x = Mathf.RoundToInt(transform.position.x / 0.8f);
-			int y = -Mathf.RoundToInt(transform.position.z / 0.8f);
+			int x = Mathf.RoundToInt(transform.position.x / RailManager.MapChipSize);
+			int y = -Mathf.RoundToInt(transform.position.z / RailManager.MapChipSize);
 
 			// 情報をレールマネージャに教える
 			RailManager.MapInfo dt;
