@@ -7,7 +7,7 @@ using velrera;
 // touches through the main camera, lies on that plane (y = z).
 public static class GameScene
 {
-	const int UI = 5;
+	const int UI = Shared.UI;
 	static readonly AnimationCurve Linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 
 	public static void Build()
@@ -127,9 +127,9 @@ public static class GameScene
 		start.moreLengthAngle = 10f;
 		MagicHand middle = Arm(arms, "ArmMiddle", MagicHand.TYPE.MIDDLE, start.gameObject);
 		Arm(arms, "ArmLast", MagicHand.TYPE.LAST, middle.gameObject);
-		MagicHand body3 = chr.AddComponent<MagicHand>();
-		body3.type = MagicHand.TYPE.BODY;
-		body3.preArmObj = start.gameObject;
+		MagicHand bodyHand = chr.AddComponent<MagicHand>();
+		bodyHand.type = MagicHand.TYPE.BODY;
+		bodyHand.preArmObj = start.gameObject;
 
 		GameObject circle = Make("GodCircle", go.transform, Vector3.zero, 8);
 		FixRotation level = circle.AddComponent<FixRotation>();
@@ -250,12 +250,12 @@ public static class GameScene
 		Make("DispEnemyCount", null, new Vector3(3.2f, -8.2f, 0f), UI).AddComponent<TextMesh>().gameObject.AddComponent<DispEnemyCount>();
 		Make("DispLevelQuota", null, new Vector3(4.2f, -8.2f, 0f), UI).AddComponent<TextMesh>().gameObject.AddComponent<DispLevelQuota>();
 
-		GameObject go2 = Make("ScoreDisp", null, new Vector3(6f, -8.2f, 0f), UI);
-		go2.AddComponent<SpriteRenderer>().sprite = GamePrefabs.Font[0];
-		NumberDisplay number = go2.AddComponent<NumberDisplay>();
+		GameObject scoreDisp = Make("ScoreDisp", null, new Vector3(6f, -8.2f, 0f), UI);
+		scoreDisp.AddComponent<SpriteRenderer>().sprite = GamePrefabs.Font[0];
+		NumberDisplay number = scoreDisp.AddComponent<NumberDisplay>();
 		number.digitPrefab = GamePrefabs.Digit;
 		number.anchor = NumberDisplay.Anchor.RIGHT_CENTER;
-		go2.AddComponent<ScoreDisp>();
+		scoreDisp.AddComponent<ScoreDisp>();
 	}
 
 	static void AddSprite(GameObject go, int order)

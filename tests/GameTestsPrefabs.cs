@@ -116,7 +116,7 @@ namespace Tests
 			{
 				enemy.setPositionOnRail(Dir.Upward, 8, 5, 255, 3f);
 				Seconds(0.5f);
-				return 3f - (float)Get<object>(enemy, "mTimerOnCurrentRail");
+				return 3f - Get<float>(enemy, "mTimerOnCurrentRail");
 			};
 			Assert.Equal(0.5f, run(), 2);
 			enemy.setGearSpeed(2f);
@@ -125,7 +125,7 @@ namespace Tests
 			enemy.setSpeedChange(1f, 0.5f, true);
 			Assert.Equal(1f, run(), 2);
 			Seconds(1f);
-			Assert.Equal(1f, (float)Get<object>(enemy, "SpeedRate"), 3);
+			Assert.Equal(1f, Get<float>(enemy, "SpeedRate"), 3);
 			enemy.setSpeedChange(2f, float.PositiveInfinity, true);
 			Seconds(1f);
 			Assert.Equal(1.5f, run(), 2);
@@ -332,9 +332,9 @@ namespace Tests
 			else Spawn<Train>("WeakEnemy", Dir.Right, 7, 4, 1.5f);
 			Train train = Obj(taker).GetComponent<Train>();
 			Seconds(2f);
-			Assert.Equal(speed, (float)Get<object>(train, "TargetSpeedRate"), 3);
+			Assert.Equal(speed, Get<float>(train, "TargetSpeedRate"), 3);
 			Seconds(3.5f);
-			Assert.Equal(speed - 1f, (float)Get<object>(train, "TargetSpeedRate"), 3);
+			Assert.Equal(speed - 1f, Get<float>(train, "TargetSpeedRate"), 3);
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Tests
 		static void Tap(string name)
 		{
 			GameObject go = Obj(name);
-			Camera cam = go.layer == 5 ? Obj("GUICamera").GetComponent<Camera>() : Camera.main;
+			Camera cam = go.layer == Shared.UI ? Obj("GUICamera").GetComponent<Camera>() : Camera.main;
 			Host.Tap(cam.WorldToScreenPoint(go.transform.position));
 		}
 
@@ -77,9 +77,9 @@ namespace Tests
 		public void G4_LeverGearSetsTheTrainSpeedAndPlaysItsSE(string gear, float rate, string se)
 		{
 			Play();
-			Assert.Equal(1f, (float)Get<object>(Hero.GetComponent<Train>(), "mGearSpeed"));
+			Assert.Equal(1f, Get<float>(Hero.GetComponent<Train>(), "mGearSpeed"));
 			Tap(gear);
-			Assert.Equal(rate, (float)Get<object>(Hero.GetComponent<Train>(), "mGearSpeed"), 3);
+			Assert.Equal(rate, Get<float>(Hero.GetComponent<Train>(), "mGearSpeed"), 3);
 			Assert.Equal(Obj(gear).transform.position.x, Obj("Lever").transform.position.x, 3);
 			Assert.True(Sounding(se));
 		}
